@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.ComponentModel;
+using System.IO;
 using System.Runtime.InteropServices;
 
 namespace CAT_Checker_Starter.CAT_Checker_Starter
@@ -52,11 +53,10 @@ namespace CAT_Checker_Starter.CAT_Checker_Starter
                 startInfo.Domain = "CORPDOM00";
                 startInfo.LoadUserProfile = true;
 
-                // Both base paths end in a backslash, so the subfolder is appended directly.
-                var fileName = miscPath + @"DLLs\CAT_Checker.exe";
+                var fileName = Path.Combine(miscPath, "DLLs", "CAT_Checker.exe");
                 Console.WriteLine("Starting CAT-Checker from: " + fileName);
                 startInfo.FileName = fileName;
-                startInfo.WorkingDirectory = miscPath + @"DLLs\";
+                startInfo.WorkingDirectory = Path.Combine(miscPath, "DLLs");
                 Console.WriteLine("WorkDir: " + startInfo.WorkingDirectory);
 
                 // Shell execution is kept on for the start; errors from Process.Start reach the
