@@ -3,8 +3,8 @@
 set -u
 cd "$(dirname "$0")/.."
 out_dir="$PWD/src/bin/Debug/net48"
-dotnet build src -v q -nologo >/dev/null || { echo "build failed"; exit 1; }
-dotnet build stubs/CAT_Checker -o "$out_dir/DLLs" -v q -nologo >/dev/null || { echo "stand-in build failed"; exit 1; }
+dotnet build src -v q -nologo || { echo "build failed"; exit 1; }
+dotnet build stubs/CAT_Checker -o "$out_dir/DLLs" -v q -nologo || { echo "stand-in build failed"; exit 1; }
 passed=0; failed=0
 check() { if [ "$2" = 0 ]; then passed=$((passed + 1)); echo "ok: $1"; else failed=$((failed + 1)); echo "FAILED: $1"; echo "$out"; fi; }
 
