@@ -89,9 +89,10 @@ namespace CAT_Checker_Starter.CAT_Checker_Starter
                 if (result != NOERROR)
                     throw new Win32Exception(result);
                 // The UNIVERSAL_NAME_INFO buffer starts with one pointer to the string, so the
-                // text begins IntPtr.Size bytes in; bufferSize counts bytes, so it over-reads
-                // chars and is cut at the first null below.
-                universalPath = Marshal.PtrToStringAuto(new IntPtr(nameInfoPtr.ToInt64() + IntPtr.Size), bufferSize);
+                // text begins IntPtr.Size bytes in; bufferSize counts bytes, so the rest of the
+                // buffer is read as chars and cut at the first null below.
+                universalPath = Marshal.PtrToStringAuto(new IntPtr(nameInfoPtr.ToInt64() + IntPtr.Size),
+                                                        (bufferSize - IntPtr.Size) / Marshal.SystemDefaultCharSize);
                 universalPath = universalPath.Substring(0, universalPath.IndexOf('\0'));
             }
             finally
