@@ -30,10 +30,10 @@ namespace CAT_Checker_Starter.CAT_Checker_Starter
             
                 Console.WriteLine("BaseDirectory: " + baseDirectory);
 
-                string miscPath       = "";
+                string installPath = "";
                 try
                 {
-                   miscPath = GetUniversalName(baseDirectory);
+                   installPath = GetUniversalName(baseDirectory);
                 }
                 catch (Exception)
                 {
@@ -43,9 +43,9 @@ namespace CAT_Checker_Starter.CAT_Checker_Starter
                 {   
                     // A local path, a failed lookup or an empty result all fall back to the
                     // install folder as seen by this process.
-                    if (String.IsNullOrEmpty(miscPath)) 
+                    if (String.IsNullOrEmpty(installPath)) 
                     {
-                        miscPath = baseDirectory;
+                        installPath = baseDirectory;
                     }
                 }
             
@@ -53,10 +53,10 @@ namespace CAT_Checker_Starter.CAT_Checker_Starter
                 startInfo.Domain = "CORPDOM00";
                 startInfo.LoadUserProfile = true;
 
-                var fileName = Path.Combine(miscPath, "DLLs", "CAT_Checker.exe");
+                var fileName = Path.Combine(installPath, "DLLs", "CAT_Checker.exe");
                 Console.WriteLine("Starting CAT-Checker from: " + fileName);
                 startInfo.FileName = fileName;
-                startInfo.WorkingDirectory = Path.Combine(miscPath, "DLLs");
+                startInfo.WorkingDirectory = Path.Combine(installPath, "DLLs");
                 Console.WriteLine("WorkDir: " + startInfo.WorkingDirectory);
 
                 // Shell execution is kept on for the start; errors from Process.Start reach the
